@@ -62,8 +62,8 @@ namespace App {
         }
 
         /// <summary>
-        /// The bitmap copied here is not shown. The picture box gets whatever image is on the
-        /// clipboard after the key send, and the form is then shown at (0,0) over it.
+        /// The picture box shows the bitmap copied here, and the form is then shown at (0,0)
+        /// over the screen, so the selection is made on the frozen image.
         /// </summary>
         public void CaptureScreen()
         {
@@ -72,7 +72,7 @@ namespace App {
             graphics.CopyFromScreen(0, 0, 0, 0, screenBitmap.Size);
             SendKeys.SendWait((string)f.dq());
             Image clipboardImage = Clipboard.GetImage();
-            pictureBox.Image = clipboardImage;
+            pictureBox.Image = screenBitmap;
             base.Show();
             WindowState = FormWindowState.Normal;
             Location = new Point(0, 0);
