@@ -73,6 +73,9 @@ namespace App {
             SendKeys.SendWait((string)f.dq());
             Image clipboardImage = Clipboard.GetImage();
             pictureBox.Image = screenBitmap;
+            // Where startup never activated the form (Mono), the first activation comes with this
+            // Show, and CaptureForm_Activated would hide the overlay again.
+            firstActivation = false;
             base.Show();
             WindowState = FormWindowState.Normal;
             Location = new Point(0, 0);
