@@ -89,10 +89,13 @@ namespace PrtScr.Tests {
             using (RunningProgram program = new RunningProgram()) {
                 program.ClickTray(MouseButtons.Left);
                 program.Drag(new Point(200, 200), new Point(200, 200));
-                Assert.IsEmpty(Directory.GetFiles("."));
+                Assert.IsEmpty(program.OnUi(() => RunningProgram.Field<string>(program.Form, "fileName")));
                 Assert.IsTrue(program.OnUi(() => program.Form.Visible));
-                program.Drag(new Point(200, 200), new Point(300, 300), MouseButtons.Right);
-                Assert.IsEmpty(Directory.GetFiles("."));
+                program.Mouse("pictureBox_MouseDown", new Point(200, 200));
+                program.Mouse("pictureBox_MouseMove", new Point(300, 300));
+                program.Mouse("pictureBox_MouseDown", new Point(300, 300), MouseButtons.Right);
+                program.Mouse("pictureBox_MouseUp", new Point(300, 300), MouseButtons.Right);
+                Assert.IsEmpty(program.OnUi(() => RunningProgram.Field<string>(program.Form, "fileName")));
                 Assert.AreEqual(FormWindowState.Minimized, program.OnUi(() => program.Form.WindowState));
                 Assert.IsFalse(program.OnUi(() => program.Form.Visible));
             }

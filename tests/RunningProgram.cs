@@ -86,16 +86,21 @@ namespace PrtScr.Tests {
             Thread.Sleep(1000);
         }
 
-        /// <summary>Presses, moves and releases a mouse button over the overlay at these screen points.</summary>
-        public void Drag(Point from, Point to, MouseButtons button = MouseButtons.Left)
+        /// <summary>Sends one mouse event of the overlay's picture box with the cursor at this screen point.</summary>
+        public void Mouse(string handler, Point at, MouseButtons button = MouseButtons.Left)
         {
-            foreach (string handler in new[] { "pictureBox_MouseDown", "pictureBox_MouseMove", "pictureBox_MouseUp" }) {
-                OnUi(() => {
-                    Cursor.Position = handler == "pictureBox_MouseDown" ? from : to;
-                    Invoke(Form, handler, Field<PictureBox>(Form, "pictureBox"), new MouseEventArgs(button, 1, 0, 0, 0));
-                });
-                Thread.Sleep(300);
-            }
+            OnUi(() => {
+                Cursor.Position = at;
+                Invoke(Form, handler, Field<PictureBox>(Form, "pictureBox"), new MouseEventArgs(button, 1, 0, 0, 0));
+            });
+            Thread.Sleep(300);
+        }
+
+        public void Drag(Point from, Point to)
+        {
+            Mouse("pictureBox_MouseDown", from);
+            Mouse("pictureBox_MouseMove", to);
+            Mouse("pictureBox_MouseUp", to);
         }
 
         /// <summary>Waits until the upload that a saved selection started has ended.</summary>

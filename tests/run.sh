@@ -14,4 +14,5 @@ openbox >"$work/openbox.log" 2>&1 &
 trayer --edge top --align right --widthtype request --height 24 >"$work/trayer.log" 2>&1 &
 /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 2121 -u "$FTP_USER" -P "$FTP_PASSWORD" -w -d "$FTP_DIR" >"$work/ftp.log" 2>&1 &
 sleep 2
-nunit-console -nologo -noshadow -domain=None tests/bin/Debug/PrtScr.Tests.dll -xml="$work/result.xml" "$@"
+kill -0 $! || { cat "$work/ftp.log"; echo "the FTP server did not start"; exit 1; }
+timeout 900 nunit-console -nologo -noshadow -domain=None tests/bin/Debug/PrtScr.Tests.dll -xml="$work/result.xml" "$@"

@@ -89,7 +89,8 @@ namespace App {
                 startPoint = Cursor.Position; endPoint = startPoint;
                 DrawSelectionFrame();
             } else {
-                isSelecting = false;
+                // An empty selection, so that the MouseUp that follows saves nothing.
+                isSelecting = false; endPoint = startPoint;
                 WindowState = FormWindowState.Minimized;
             }
         }
