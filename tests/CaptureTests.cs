@@ -2,8 +2,11 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using NUnit.Framework;
 
@@ -114,6 +117,45 @@ namespace PrtScr.Tests {
                 Assert.IsFalse(File.Exists(name));
                 Assert.AreEqual("http://" + Link + "/" + name, RunningProgram.Clipboard());
                 Assert.IsTrue(balloonShown);
+            }
+        }
+
+        [Test]
+        public void CaptureSavedDuringAnUploadLeavesThatUploadItsOwnFile()
+        {
+            // The FTP control connection is passed on to the server only once released, so the first
+            // upload is still running when the second capture is saved.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            ManualResetEvent release = new ManualResetEvent(false);
+            string[] ftp = Environment.GetEnvironmentVariable("FTP_ADDRESS").Split(':');
+            Task.Run(() => {
+                using (TcpClient client = listener.AcceptTcpClient()) using (TcpClient server = new TcpClient(ftp[0], int.Parse(ftp[1]))) {
+                    release.WaitOne();
+                    Task.WaitAny(client.GetStream().CopyToAsync(server.GetStream()), server.GetStream().CopyToAsync(client.GetStream()));
+                }
+            });
+            RunningProgram.Settings["server"] = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            using (RunningProgram program = new RunningProgram()) {
+                program.ClickTray(MouseButtons.Left);
+                program.Drag(new Point(10, 10), new Point(60, 40));
+                string first = program.OnUi(() => RunningProgram.Field<string>(program.Form, "fileName"));
+                program.ClickTray(MouseButtons.Left);
+                program.Mouse("pictureBox_MouseDown", new Point(10, 10));
+                program.Mouse("pictureBox_MouseMove", new Point(70, 50));
+                // The worker is busy, so the second save shows RunWorkerAsync's message.
+                Task up = Task.Run(() => program.Mouse("pictureBox_MouseUp", new Point(70, 50)));
+                Form box = RunningProgram.WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().Name == "MessageBoxForm"));
+                box.Invoke((Action)box.Close);
+                up.Wait();
+                string second = program.OnUi(() => RunningProgram.Field<string>(program.Form, "fileName"));
+                release.Set();
+                program.WaitForUpload();
+                listener.Stop();
+                Assert.IsTrue(File.Exists(Path.Combine(FtpDir, first)));
+                Assert.IsFalse(File.Exists(first));
+                Assert.IsTrue(File.Exists(second));
+                Assert.AreEqual("http://" + Link + "/" + first, RunningProgram.Clipboard());
             }
         }
 

@@ -148,8 +148,8 @@ namespace App {
                 string chars = (string)f.dm();
                 Random random = new Random();
                 // The name is two random characters, a fixed part and the UTC tick count. It is a
-                // relative path, so the file lands in the current directory. fileName is shared
-                // with the upload worker and its completion handler.
+                // relative path, so the file lands in the current directory. The upload worker and
+                // its completion handler get their own copy, which a later capture leaves as it is.
                 fileName = chars[random.Next(chars.Length)].ToString() + chars[random.Next(chars.Length)].ToString() + (string)f.dn() + DateTime.UtcNow.Ticks.ToString() + (string)f.dp();
                 Graphics graphics = Graphics.FromImage(bitmap);
                 graphics.CompositingQuality = CompositingQuality.HighQuality;
@@ -158,7 +158,7 @@ namespace App {
                 bitmap.Save(fileName, bitmap.RawFormat);
                 // If an upload is still running, RunWorkerAsync throws InvalidOperationException;
                 // the catch below shows its message.
-                uploadWorker.RunWorkerAsync();
+                uploadWorker.RunWorkerAsync(fileName);
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message, (string)f.dl(), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -180,6 +180,7 @@ namespace App {
         /// </summary>
         private void uploadWorker_DoWork(object sender, DoWorkEventArgs e)
         {
+            string fileName = (string)e.Argument; e.Result = fileName;
             string server = PrtScr.Properties.Settings.Default.server, login = PrtScr.Properties.Settings.Default.login, password = PrtScr.Properties.Settings.Default.pass;
             try {
                 WebClient client = new WebClient();
@@ -197,12 +198,12 @@ namespace App {
 
         /// <summary>
         /// Copies the public link only when DoWork succeeded. The link is built from the link
-        /// setting and the same fileName that was uploaded.
+        /// setting and the file name that DoWork uploaded.
         /// </summary>
         private void uploadWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             try {
-                string link = PrtScr.Properties.Settings.Default.ssilka;
+                string link = PrtScr.Properties.Settings.Default.ssilka, fileName = (string)e.Result;
                 if (uploadSucceeded) {
                     Clipboard.SetText((string)f.df() + link + (string)f.dg() + fileName);
                     // The balloon timeout is 1111 ms.
