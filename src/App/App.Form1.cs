@@ -37,7 +37,7 @@ namespace App {
             } catch {
             }
             // screenBounds starts as Rectangle.Empty at (0,0), so the union always includes the
-            // origin. Only the union's width and height are used to size the form.
+            // origin. A screen left of or above it gives the union a negative X or Y.
             Rectangle bounds; Screen[] screens = Screen.AllScreens;
             for (int i = 0; i < screens.Length; ++i) {
                 bounds = screens[i].Bounds;
@@ -62,14 +62,14 @@ namespace App {
         }
 
         /// <summary>
-        /// The picture box shows the bitmap copied here, and the form is then shown at (0,0)
-        /// over the screen, so the selection is made on the frozen image.
+        /// The picture box shows the bitmap copied here, and the form is then shown at the top-left
+        /// corner of all screens, so the selection is made on the frozen image.
         /// </summary>
         public void CaptureScreen()
         {
             Bitmap screenBitmap = new Bitmap(screenBounds.Width, screenBounds.Height);
             Graphics graphics = Graphics.FromImage(screenBitmap);
-            graphics.CopyFromScreen(0, 0, 0, 0, screenBitmap.Size);
+            graphics.CopyFromScreen(screenBounds.X, screenBounds.Y, 0, 0, screenBitmap.Size);
             SendKeys.SendWait((string)f.dq());
             Image clipboardImage = Clipboard.GetImage();
             pictureBox.Image = screenBitmap;
@@ -78,7 +78,7 @@ namespace App {
             firstActivation = false;
             base.Show();
             WindowState = FormWindowState.Normal;
-            Location = new Point(0, 0);
+            Location = screenBounds.Location;
         }
 
         private void pictureBox_MouseDown(object sender, MouseEventArgs e)
