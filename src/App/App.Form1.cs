@@ -70,8 +70,10 @@ namespace App {
             Bitmap screenBitmap = new Bitmap(screenBounds.Width, screenBounds.Height);
             Graphics graphics = Graphics.FromImage(screenBitmap);
             graphics.CopyFromScreen(screenBounds.X, screenBounds.Y, 0, 0, screenBitmap.Size);
+            graphics.Dispose();
             SendKeys.SendWait((string)f.dq());
             Image clipboardImage = Clipboard.GetImage();
+            pictureBox.Image?.Dispose();
             pictureBox.Image = screenBitmap;
             // Where startup never activated the form (Mono), the first activation comes with this
             // Show, and CaptureForm_Activated would hide the overlay again.
@@ -116,8 +118,10 @@ namespace App {
                 Bitmap bitmap = new Bitmap(selection.Width, selection.Height, PixelFormat.Format32bppArgb);
                 Graphics graphics = Graphics.FromImage(bitmap);
                 graphics.CopyFromScreen(selection.X, selection.Y, 0, 0, selection.Size);
+                graphics.Dispose();
                 WindowState = FormWindowState.Minimized;
                 SaveScreenshot(bitmap);
+                bitmap.Dispose();
             }
         }
 
@@ -155,6 +159,7 @@ namespace App {
                 graphics.CompositingQuality = CompositingQuality.HighQuality;
                 graphics.SmoothingMode = SmoothingMode.HighQuality;
                 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                graphics.Dispose();
                 bitmap.Save(fileName, bitmap.RawFormat);
                 // If an upload is still running, RunWorkerAsync throws InvalidOperationException;
                 // the catch below shows its message.

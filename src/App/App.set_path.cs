@@ -243,8 +243,7 @@ namespace App {
                     runKey.SetValue((string)f.ds(), executablePath);
                 else
                     runKey.DeleteValue((string)f.ds());
-                runKey.Close();
-            } catch { return false; }
+            } catch { return false; } finally { runKey.Close(); }
             return true;
         }
 
