@@ -145,7 +145,7 @@ namespace PrtScr.Tests {
                 program.Mouse("pictureBox_MouseMove", new Point(70, 50));
                 // The worker is busy, so the second save shows RunWorkerAsync's message.
                 Task up = Task.Run(() => program.Mouse("pictureBox_MouseUp", new Point(70, 50)));
-                Form box = RunningProgram.WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().Name == "MessageBoxForm"));
+                Form box = RunningProgram.WaitForMessageBox();
                 box.Invoke((Action)box.Close);
                 up.Wait();
                 string second = program.OnUi(() => RunningProgram.Field<string>(program.Form, "fileName"));
@@ -166,7 +166,7 @@ namespace PrtScr.Tests {
             using (RunningProgram program = new RunningProgram()) {
                 program.ClickTray(MouseButtons.Left);
                 program.Drag(new Point(10, 10), new Point(60, 40));
-                Form box = RunningProgram.WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().Name == "MessageBoxForm"));
+                Form box = RunningProgram.WaitForMessageBox();
                 Assert.AreEqual(RunningProgram.F("dl"), (string)box.Invoke((Func<string>)(() => box.Text)));
                 Assert.AreEqual(RunningProgram.F("dk"), RunningProgram.Field<string>(box, "msgbox_text"));
                 box.Invoke((Action)box.Close);

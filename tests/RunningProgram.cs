@@ -79,6 +79,10 @@ namespace PrtScr.Tests {
             }
         }
 
+        /// <summary>The form that Mono shows for a MessageBox, once it is open.</summary>
+        public static Form WaitForMessageBox() =>
+            WaitFor(() => Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().Name == "MessageBoxForm"));
+
         /// <summary>Clicks the tray icon as NotifyIcon reports it.</summary>
         public void ClickTray(MouseButtons button)
         {
