@@ -15,10 +15,10 @@ namespace App {
     public class CaptureForm : Form {
 
         /// <summary>
-        /// Modifiers 6 is ModControl | ModShift, which makes the hotkey Ctrl+Shift+Z. HotKey reads
-        /// form.Handle, so the window handle is created here, before Load.
+        /// The hotkey is Ctrl+Shift+Z. HotKey reads form.Handle, so the window handle is created
+        /// here, before Load.
         /// </summary>
-        public CaptureForm() { InitializeComponent(); hotKey = new HotKey(6, Keys.Z, this); }
+        public CaptureForm() { InitializeComponent(); hotKey = new HotKey(Win32Constants.ModControl | Win32Constants.ModShift, Keys.Z, this); }
 
         private void exitMenuItem_Click(object sender, EventArgs e) => Close();
 
