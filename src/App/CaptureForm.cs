@@ -311,15 +311,15 @@ namespace App {
 
         internal class FormHelper {
 
-            static internal void ProcessMessage(object form, ref Message message)
+            static internal void ProcessMessage(CaptureForm form, ref Message message)
             {
-                if (message.Msg == Win32Constants.WmHotKey) ((CaptureForm)form).OnHotKey();
+                if (message.Msg == Win32Constants.WmHotKey) form.OnHotKey();
             }
 
-            static internal void Dispose(object form, bool disposing)
+            static internal void Dispose(CaptureForm form, bool disposing)
             {
-                if (disposing && ((CaptureForm)form).components != null) {
-                    ((CaptureForm)form).components.Dispose();
+                if (disposing && form.components != null) {
+                    form.components.Dispose();
                 }
             }
         }

@@ -31,11 +31,11 @@ namespace App {
 
         internal class HashHelper {
 
-            static internal int Compute(object hotKey)
+            static internal int Compute(HotKey hotKey)
             {
                 // XOR of the three values. For example, modifiers 6 ^ key 0x5A gives 0x5C before
                 // the handle is mixed in. Two hotkeys can collide on the same id.
-                return ((HotKey)hotKey).modifiers ^ ((HotKey)hotKey).key ^ ((HotKey)hotKey).handle.ToInt32();
+                return hotKey.modifiers ^ hotKey.key ^ hotKey.handle.ToInt32();
             }
         }
     }

@@ -249,10 +249,10 @@ namespace App {
 
         internal class DisposeHelper {
 
-            static internal void Dispose(object form, bool disposing)
+            static internal void Dispose(SettingsForm form, bool disposing)
             {
-                if (disposing && ((SettingsForm)form).components != null) {
-                    ((SettingsForm)form).components.Dispose();
+                if (disposing && form.components != null) {
+                    form.components.Dispose();
                 }
             }
         }
