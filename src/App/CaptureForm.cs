@@ -38,10 +38,9 @@ namespace App {
             }
             // screenBounds starts as Rectangle.Empty at (0,0), so the union always includes the
             // origin. A screen left of or above it gives the union a negative X or Y.
-            Rectangle bounds; Screen[] screens = Screen.AllScreens;
+            Screen[] screens = Screen.AllScreens;
             for (int i = 0; i < screens.Length; ++i) {
-                bounds = screens[i].Bounds;
-                screenBounds = Rectangle.Union(screenBounds, bounds);
+                screenBounds = Rectangle.Union(screenBounds, screens[i].Bounds);
             }
             this.Height = screenBounds.Height; this.Width = screenBounds.Width;
             pictureBox.Height = screenBounds.Height; pictureBox.Width = screenBounds.Width;
@@ -72,7 +71,7 @@ namespace App {
             graphics.CopyFromScreen(screenBounds.X, screenBounds.Y, 0, 0, screenBitmap.Size);
             graphics.Dispose();
             SendKeys.SendWait((string)f.dq());
-            Image clipboardImage = Clipboard.GetImage();
+            Clipboard.GetImage();
             pictureBox.Image?.Dispose();
             pictureBox.Image = screenBitmap;
             // Where startup never activated the form (Mono), the first activation comes with this
@@ -175,7 +174,7 @@ namespace App {
             // Hides the window on its first activation only, so startup leaves just the tray icon.
             if (firstActivation) {
                 this.Hide();
-                firstActivation = !firstActivation;
+                firstActivation = false;
             }
         }
 
@@ -193,7 +192,7 @@ namespace App {
                 // An empty proxy makes the upload connect directly, ignoring the system proxy.
                 client.Proxy = GlobalProxySelection.GetEmptyWebProxy();
                 client.UploadFile((string)f.dj() + server + (string)f.dg() + fileName, fileName);
-                System.IO.File.Delete(fileName);
+                File.Delete(fileName);
                 uploadSucceeded = true;
             } catch (Exception) {
                 uploadSucceeded = false;

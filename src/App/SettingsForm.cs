@@ -193,10 +193,7 @@ namespace App {
             loginTextBox.Text = PrtScr.Properties.Settings.Default.login;
             passwordTextBox.Text = PrtScr.Properties.Settings.Default.pass;
             linkTextBox.Text = PrtScr.Properties.Settings.Default.ssilka;
-            if (PrtScr.Properties.Settings.Default.autorun)
-                autorunCheckBox.Checked = true;
-            else
-                autorunCheckBox.Checked = false;
+            autorunCheckBox.Checked = PrtScr.Properties.Settings.Default.autorun;
         }
 
         /// <summary>
@@ -217,10 +214,7 @@ namespace App {
             PrtScr.Properties.Settings.Default.pass = passwordTextBox.Text;
             PrtScr.Properties.Settings.Default.ssilka = linkTextBox.Text;
             PrtScr.Properties.Settings.Default.autorun = autorunCheckBox.Checked;
-            if (autorunCheckBox.Checked)
-                SetAutorun(true);
-            else
-                SetAutorun(false);
+            SetAutorun(autorunCheckBox.Checked);
             PrtScr.Properties.Settings.Default.Save();
             Close();
         }
