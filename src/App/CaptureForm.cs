@@ -71,7 +71,6 @@ namespace App {
             graphics.CopyFromScreen(screenBounds.X, screenBounds.Y, 0, 0, screenBitmap.Size);
             graphics.Dispose();
             SendKeys.SendWait((string)f.dq());
-            Clipboard.GetImage();
             pictureBox.Image?.Dispose();
             pictureBox.Image = screenBitmap;
             // Where startup never activated the form (Mono), the first activation comes with this
